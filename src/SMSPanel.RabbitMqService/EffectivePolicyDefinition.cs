@@ -1,0 +1,5 @@
+namespace SMSPanel.RabbitMqService
+{
+    public class EffectivePolicyDefinition {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SMSPanel.RabbitMqService
+{
+    public class MessagesDetails {
+        public double rate { get; set; }
+    }
+}

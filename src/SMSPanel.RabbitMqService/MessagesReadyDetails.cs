@@ -1,0 +1,6 @@
+namespace SMSPanel.RabbitMqService
+{
+    public class MessagesReadyDetails {
+        public double rate { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SMSPanel.RabbitMqService
+{
+    public class MessagesUnacknowledgedDetails {
+        public double rate { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SMSPanel.RabbitMqService
+{
+    public class ReductionsDetails {
+        public double rate { get; set; }
+    }
+}
