@@ -27,7 +27,6 @@ namespace SMSPanel.RabbitMqService
             var insertResult = 0;
             channel.QueueDeclare(queueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
             var consumer = new EventingBasicConsumer(channel);
-            channel.BasicConsume(queueName, autoAck: false, consumer: consumer);
             currChannel = channel;
             currConnection = connection;
             consumer.Received += (model, ea) =>
@@ -132,6 +131,7 @@ namespace SMSPanel.RabbitMqService
               
                 
             };
+            channel.BasicConsume(queueName, autoAck: false, consumer: consumer);
         }
         public int ProccessSmsManyToMany(int userId,long rabbitId, string fromNumber, string[] toNumbers, string[] messageContents, string clientIp)
         {

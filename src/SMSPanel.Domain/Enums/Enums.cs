@@ -1,0 +1,14 @@
+namespace SMSPanel.Domain.Enums
+{
+    public enum SMSStatus
+    {
+        Received,
+        ToSend
+    }
+
+    public enum WebServiceOutboxStatus
+    {
+        Received,
+        OTP
+    }
+}
