@@ -119,7 +119,7 @@ namespace SMSPanel.RabbitMqService
 
                     if (insertResult > 0)
                     {
-                        channel.BasicAck(ea.DeliveryTag, false);
+                        consumer.Model.BasicAck(ea.DeliveryTag, false);
                     }
 
                    

@@ -84,6 +84,28 @@ namespace SMSPanel.RabbitMqService.Tests
         }
 
         [Fact]
+        public async Task OneOperationAcksEachQueueOnItsOwnChannel()
+        {
+            var queueName = StaticInformation.WebServiceSendQueueName;
+            var message = new { RabbitId = 12L, UserId = 1, From = "10001234", ToNumbers = new[] { "09121111111" }, MessageContent = "hello", ClientIp = "127.0.0.1" };
+            var factory = new ConnectionFactory() { HostName = "localhost" };
+            using (var connection = factory.CreateConnection())
+            using (var channel = connection.CreateModel())
+            {
+                channel.QueueDeclare(queueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
+                channel.QueuePurge(queueName);
+                var operation = new ManuallyConsumeMessageOperation();
+                operation.Start(queueName, out var sendChannel, out var sendConnection);
+                operation.Start(StaticInformation.OTPSendQueueName, out var otpChannel, out var otpConnection);
+                channel.BasicPublish("", queueName, null, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message)));
+                Assert.True(await Until(Stored(ctx => ctx.WebServiceOutboxes.Any(c => c.RabbitId == 12))));
+                operation.Stop(sendChannel, sendConnection);
+                operation.Stop(otpChannel, otpConnection);
+                Assert.Equal(0u, channel.MessageCount(queueName));
+            }
+        }
+
+        [Fact]
         public async Task ManyToManyQueuePricesEachRecipientFromTariff()
         {
             using (var ctx = new SmsPanelContext())

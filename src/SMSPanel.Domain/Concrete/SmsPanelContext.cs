@@ -10,9 +10,14 @@ namespace SMSPanel.Domain.Concrete
         public DbSet<UserTariffPriceInfo> UserTariffPriceInfos { get; set; }
         public DbSet<CorrespondingSend> CorrespondingSends { get; set; }
 
+        private static readonly object CreateLock = new object();
+
         public SmsPanelContext()
         {
-            Database.EnsureCreated();
+            lock (CreateLock)
+            {
+                Database.EnsureCreated();
+            }
         }
 
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
