@@ -36,9 +36,9 @@ namespace SMSPanel.RabbitMqService
 
                 var jsonString = await response.Content.ReadAsStringAsync();
 
-                var jsonResult = Newtonsoft.Json.JsonConvert.DeserializeObject<MonitorInformationModel>(jsonString);
+                var jsonResult = JsonConvert.DeserializeObject<MonitorInformationModel>(jsonString);
 
-                return (int)jsonResult.messages_unacknowledged;
+                return jsonResult.messages_unacknowledged;
             }
             catch (Exception)
             {
