@@ -83,7 +83,7 @@ namespace SMSPanel.RabbitMqService
                             Status = WebServiceOutboxStatus.OTP,
                             Ip = sendedModel.ClientIp,
                             SenderRoute = route,
-                            BatchCount = toNumbers.ToArray().Length,
+                            BatchCount = toNumbers.Count,
                             IsOTPSmart = sendedModel.IsOPTSmart,
                         };
                         QuickLog.Log("Rabbit Received Before EnqueueFromRabbit", "exchangeName is " + queueName, "");
@@ -109,7 +109,7 @@ namespace SMSPanel.RabbitMqService
                             Status = WebServiceOutboxStatus.OTP,
                             Ip = sendedModel.ClientIp,
                             SenderRoute = route,
-                            BatchCount = toNumbers.ToArray().Length,
+                            BatchCount = toNumbers.Count,
                             IsOTPSmart = sendedModel.IsOPTSmart,
                         };
                         QuickLog.Log("Manully Rabbit Received Before EnqueueFromRabbit", "exchangeName is " + queueName, "");
@@ -181,9 +181,8 @@ namespace SMSPanel.RabbitMqService
                 }
 
 
-                //persits data
-                bool result;
-                result = CorrespondingSendInsert(userId, rabbitId, fromNumber, clientIp, messages, out smsId);
+                //persist data
+                var result = CorrespondingSendInsert(userId, rabbitId, fromNumber, clientIp, messages, out smsId);
                 if (!result)
                 {
                     return 0;
@@ -225,11 +224,7 @@ namespace SMSPanel.RabbitMqService
             using (var ctx = new SmsPanelContext())
             {
                 var repository = new EFCorrespondingSendRepository(ctx);
-                int smsIdResult;
-                string errorResult;
-                bool result = repository.CorrespondingSendFromRabbitMq(userId, rabbitId, fromNumber, clientIp, data, out smsIdResult, out errorResult);
-                smsId = smsIdResult;
-                return result;
+                return repository.CorrespondingSendFromRabbitMq(userId, rabbitId, fromNumber, clientIp, data, out smsId, out _);
             }
 
 
